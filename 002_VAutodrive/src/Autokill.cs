@@ -1,0 +1,25 @@
+using System.Linq;
+using GTA;
+
+namespace VAutodrive
+{
+    internal static class Autokill
+    {
+        internal static void KillEnemiesAround()
+        {
+            foreach (var npc in World.GetNearbyPeds(Game.Player.Character, 1000f).Where(ped => !ped.IsPlayer))
+            {
+                // Kills hostile humans and any non-player that is in combat or shooting. Shooters
+                // whose hash code equals one of the three listed values are spared.
+                if ((npc.GetRelationshipWithPed(Game.Player.Character) == Relationship.Hate && npc.IsHuman) ||
+                    (npc.IsInCombat || npc.IsInMeleeCombat ||
+                     (npc.IsShooting && (npc.GetHashCode() != -1692214353) && (npc.GetHashCode() != 225514697) &&
+                      (npc.GetHashCode() != -1686040670))))
+                {
+                    npc.MarkAsNoLongerNeeded();
+                    npc.Kill();
+                }
+            }
+        }
+    }
+}
