@@ -6,8 +6,8 @@ using GTA.Native;
 namespace Evrilin.GtaV.Common
 {
     /// <summary>
-    /// Holds the handle of the most recently created checkpoint only; the delete and colour methods
-    /// act on this stored handle, not on the one passed in.
+    /// Holds the handle of the most recently created checkpoint; the delete and colour methods act
+    /// on the handle passed in.
     /// </summary>
     public static class Checkpoint
     {
@@ -29,30 +29,30 @@ namespace Evrilin.GtaV.Common
             // A zero handle means there is no checkpoint, so the call is skipped.
             if (checkpointHandle == 0) return;
 
-            Function.Call(Hash.DELETE_CHECKPOINT, Handle);
-            // Reset to zero so the other setters become no-ops until the next create.
-            Handle = 0;
+            Function.Call(Hash.DELETE_CHECKPOINT, checkpointHandle);
+            // Reset to zero when the last created checkpoint is deleted.
+            if (checkpointHandle == Handle) Handle = 0;
         }
 
         public static void SetCheckpointColor(int checkpointHandle, Color color)
         {
             if (checkpointHandle == 0) return;
 
-            Function.Call(Hash.SET_CHECKPOINT_RGBA, Handle, color.R, color.G, color.B, color.A);
+            Function.Call(Hash.SET_CHECKPOINT_RGBA, checkpointHandle, color.R, color.G, color.B, color.A);
         }
 
         public static void SetCheckpointIconColor(int checkpointHandle, Color color)
         {
             if (checkpointHandle == 0) return;
 
-            Function.Call(Hash.SET_CHECKPOINT_RGBA2, Handle, color.R, color.G, color.B, color.A);
+            Function.Call(Hash.SET_CHECKPOINT_RGBA2, checkpointHandle, color.R, color.G, color.B, color.A);
         }
 
         public static void SetCylinderHeight(int checkpointHandle, float height)
         {
             if (checkpointHandle == 0) return;
 
-            Function.Call(Hash.SET_CHECKPOINT_CYLINDER_HEIGHT, Handle, 1, height, 1);
+            Function.Call(Hash.SET_CHECKPOINT_CYLINDER_HEIGHT, checkpointHandle, 1, height, 1);
         }
     }
 }

@@ -421,21 +421,7 @@ namespace Evrilin.GtaV.Common
         /// <returns>The sorted list of peds found.</returns>
         public static List<Ped> SortFoundPedsByDistance(IList<Ped> pedsAround, Vector3 position)
         {
-            var sorted = new List<Ped>();
-            // Throws when the list is empty. Each ped is added only when it is at least as close
-            // as every ped before it, so the result is a chain of ever closer peds, not a full
-            // sort.
-            var closestPed = pedsAround[0];
-            foreach (var ped in pedsAround)
-            {
-                if (ped.Position.DistanceTo2D(position) > closestPed.Position.DistanceTo2D(position))
-                {
-                    continue;
-                }
-                closestPed = ped;
-                sorted.Add(ped);
-            }
-            return sorted;
+            return pedsAround.OrderBy(ped => ped.Position.DistanceTo2D(position)).ToList();
         }
 
         /// <summary>

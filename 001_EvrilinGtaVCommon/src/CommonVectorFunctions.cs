@@ -140,15 +140,11 @@ namespace Evrilin.GtaV.Common
                 throw new ArgumentOutOfRangeException("toleranceDegrees");
             }
 
-            float minHeading = desiredHeading - toleranceDegrees;
-            float maxHeading = desiredHeading + toleranceDegrees;
+            // The difference is taken across 0/360, so desired 350 with tolerance 20 accepts 330
+            // to 360 and 0 to 10.
+            float difference = Math.Abs(actualHeading - desiredHeading) % 360;
 
-            // Only the upper bound is wrapped. Example: desired 350 with tolerance 20 gives a
-            // range of 330 to 10, so no heading can satisfy both bounds. A lower bound below zero
-            // is left as it is.
-            if (maxHeading > 360) maxHeading -= 360;
-
-            return actualHeading >= minHeading && actualHeading <= maxHeading;
+            return Math.Min(difference, 360 - difference) <= toleranceDegrees;
         }
     }
 }

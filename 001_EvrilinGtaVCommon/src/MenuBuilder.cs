@@ -126,16 +126,14 @@ namespace Evrilin.GtaV.Common
             UIMenuItem item;
             try
             {
-                // Find returns null when the caption is absent. Removing null then does nothing,
-                // yet the method still returns true.
+                // Find returns null when the caption is absent.
                 item = MenuItems.Find(m => m.Text == caption);
             }
             catch (System.ArgumentNullException)
             {
                 return false;
             }
-            MenuItems.Remove(item);
-            return true;
+            return MenuItems.Remove(item);
         }
     }
 }

@@ -124,6 +124,12 @@ namespace VAutodrive
                 },
                 new KeyContainer
                 {
+                    Ctrl = true,
+                    Key = Keys.J,
+                    Name = "ToggleMovingTargetNavigation"
+                },
+                new KeyContainer
+                {
                     Alt = false,
                     Ctrl = false,
                     Key = Keys.L,

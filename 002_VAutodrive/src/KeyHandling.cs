@@ -409,6 +409,7 @@ namespace VAutodrive
             }
 
             AtToggleAutopilot(e);
+            AtToggleMovingTargetNavigation(e);
             AtActionKeyWhileOnAutopilot(e);
             AtSpeedUp(e);
             AtSpeedUpFine(e);

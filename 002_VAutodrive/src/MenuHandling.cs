@@ -164,11 +164,12 @@ namespace VAutodrive
             }
 
             UI.ShowSubtitle("Enter new driver model name.");
-            // Input is limited to 30 characters. Blank input restores the saved model without
-            // saving.
+            // Input is limited to 30 characters. Blank input restores the model from before the
+            // input without saving.
+            var previousDriverModel = _currentConfig.DriverModel;
             _currentConfig.DriverModel = Game.GetUserInput(_currentConfig.DriverModel, 30);
             CloseMenu();
-            if (string.IsNullOrWhiteSpace(_currentConfig.DriverModel)) { _currentConfig.DriverModel  = ConfigurationHandling.Configuration.DriverModel; }
+            if (string.IsNullOrWhiteSpace(_currentConfig.DriverModel)) { _currentConfig.DriverModel  = previousDriverModel; }
             else { DisplayAndSafeNewSettingOf(nameof(ConfigurationContainer.DriverModel), _currentConfig.DriverModel); }
         }
 
@@ -276,13 +277,13 @@ namespace VAutodrive
         }
 
         /// <summary>
-        /// Returns to the main menu with the highlight at index 6.
+        /// Returns to the main menu with the highlight at index 5.
         /// </summary>
         private void CloseKeyBindingsMenu()
         {
             _keyBindingsMenu.Visible = false;
             _keyMenuIsOpen           = false;
-            ReOpenMainMenuAt(6);
+            ReOpenMainMenuAt(5);
         }
 
         /// <summary>
@@ -339,8 +340,8 @@ namespace VAutodrive
 
             if (_mainMenuIsOpen) { CloseMenu(); }
 
-            // Returns to the main menu with the highlight at index 4.
-            if (_keyMenuIsOpen) { ReOpenMainMenuAt(4); }
+            // Returns to the main menu with the highlight at index 5.
+            if (_keyMenuIsOpen) { ReOpenMainMenuAt(5); }
         }
 
         private void OnEscKey(KeyEventArgs e)

@@ -147,15 +147,15 @@ namespace VAutodrive
             if (_vehiclesToMove == null) return;
             if (_vehiclesToMove.Count <= 0) return;
 
-            // Loops over a copy because entries are removed inside the loop. After
-            // DeleteWhenOffScreen, each vehicle and its driver are dropped from tracking.
+            // Loops over a copy because entries are removed inside the loop. A vehicle and its
+            // driver are dropped from tracking once DeleteWhenOffScreen deleted them, or once the
+            // vehicle no longer exists.
             foreach (var vehicle in _vehiclesToMove.ToList())
             {
-                var rider = vehicle.GetPedOnSeat(VehicleSeat.Driver);
+                var rider = CommonFunctions.VehicleExists(vehicle) ? vehicle.GetPedOnSeat(VehicleSeat.Driver) : null;
 
-                if (!CommonFunctions.VehicleExists(vehicle)) return;
+                if (CommonFunctions.VehicleExists(vehicle) && !CommonFunctions.DeleteWhenOffScreen(vehicle, Game.Player.Character.Position, rider, 50f)) continue;
 
-                CommonFunctions.DeleteWhenOffScreen(vehicle, Game.Player.Character.Position, rider, 50f);
                 _vehicleMovers.Remove(rider);
                 _vehiclesToMove.Remove(vehicle);
             }

@@ -254,7 +254,7 @@ namespace GTA
     {
         internal Blip(Vector3 position)
         {
-            Handle = World.NextHandle++;
+            Handle = World.NextBlipHandle++;
             Position = position;
             World.Blips.Add(this);
         }

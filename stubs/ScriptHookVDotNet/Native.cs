@@ -177,7 +177,7 @@ namespace GTA.Native
                 case Hash.GET_STREET_NAME_FROM_HASH_KEY:
                     return StreetNames.TryGetValue(Int(a[0]), out var streetName) ? streetName : string.Empty;
                 case Hash.CREATE_CHECKPOINT:
-                    var checkpoint = World.NextHandle++;
+                    var checkpoint = World.NextBlipHandle++;
                     World.Checkpoints[checkpoint] = "at " + Position(a, 1);
                     Host.Print("checkpoint created: " + checkpoint + " " + World.Checkpoints[checkpoint]);
                     return checkpoint;

@@ -19,6 +19,7 @@ namespace GTA
         internal static readonly Dictionary<int, string> Checkpoints = new Dictionary<int, string>();
         internal static readonly List<Vector3> MarkersDrawn = new List<Vector3>();
         internal static int NextHandle = 1;
+        internal static int NextBlipHandle = 1;
 
         public static Blip CreateBlip(Vector3 position)
         {
@@ -56,6 +57,8 @@ namespace GTA
             Blips.Clear();
             Checkpoints.Clear();
             MarkersDrawn.Clear();
+            NextHandle = 1;
+            NextBlipHandle = 1;
             Game.Player.Character = new Ped("player_zero", Vector3.Zero);
             Game.Player.LastVehicle = null;
         }
