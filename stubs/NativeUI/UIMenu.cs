@@ -6,6 +6,8 @@ using System.Linq;
 using System.Windows.Forms;
 using GTA;
 
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("VAutodrive.Tests")]
+
 namespace NativeUI
 {
     public delegate void IndexChangedEvent(UIMenu sender, int newIndex);
