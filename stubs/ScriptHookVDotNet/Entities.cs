@@ -37,7 +37,6 @@ namespace GTA
     public enum Relationship
     {
         Hate = 5,
-        Dislike = 4,
         Neutral = 3,
         Like = 2,
         Respect = 1,
@@ -54,15 +53,13 @@ namespace GTA
 
     public enum BlipColor
     {
-        White = 0,
         Green = 2,
         Blue = 3
     }
 
     public enum MarkerType
     {
-        UpsideDownCone = 0,
-        VerticalCylinder = 1
+        UpsideDownCone = 0
     }
 
     public abstract class Entity

@@ -91,8 +91,6 @@ namespace GTA
 
         public bool IsBike => Is(VehicleKind.Bike);
 
-        public bool IsBoat => Is(VehicleKind.Boat);
-
         public bool IsCar => Is(VehicleKind.Car);
 
         public bool IsHelicopter => Is(VehicleKind.Helicopter);

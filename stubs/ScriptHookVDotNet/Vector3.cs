@@ -23,11 +23,7 @@ namespace GTA.Math
 
         public float Length() => (float)System.Math.Sqrt(X * X + Y * Y + Z * Z);
 
-        public static Vector3 operator +(Vector3 left, Vector3 right) => new Vector3(left.X + right.X, left.Y + right.Y, left.Z + right.Z);
-
         public static Vector3 operator -(Vector3 left, Vector3 right) => new Vector3(left.X - right.X, left.Y - right.Y, left.Z - right.Z);
-
-        public static Vector3 operator *(Vector3 vector, float scale) => new Vector3(vector.X * scale, vector.Y * scale, vector.Z * scale);
 
         public static bool operator ==(Vector3 left, Vector3 right) => left.Equals(right);
 
