@@ -108,31 +108,8 @@ namespace VAutodrive
         internal void ToggleMovingTargetNavigation()
         {
             ToggleInProgress = true;
-            if (!AutodriveRequested)
-            {
-                if (DrivingData.DrivingIsActive) { Disengage(IsAircraft(DrivingData.Vehicle)); }
-                ToggleInProgress = false;
-                return;
-            }
-
-            var waypoint = CommonFunctions.GetWaypoint();
-            DrivingData.MovingTarget = waypoint == null
-                ? null
-                : World.GetNearbyVehicles(waypoint.Position, 10f)
-                    .Where(vehicle => vehicle != Game.Player.Character.CurrentVehicle)
-                    .OrderBy(vehicle => vehicle.Position.DistanceTo2D(waypoint.Position))
-                    .FirstOrDefault();
-            if (DrivingData.MovingTarget == null)
-            {
-                UI.ShowSubtitle("~y~Please set a waypoint on the vehicle to follow.~w~");
-                AutodriveRequested = false;
-            }
-            else if (TakeControl())
-            {
-                DrivingData.TargetType = TypeOfTarget.MovingTarget;
-                DrivingData.Message = "Following " + DrivingData.MovingTarget.DisplayName + ".";
-                Engage();
-            }
+            if (AutodriveRequested) { StartToMovingTarget(); }
+            else if (DrivingData.DrivingIsActive) { Disengage(IsAircraft(DrivingData.Vehicle)); }
             ToggleInProgress = false;
         }
 
@@ -340,6 +317,31 @@ namespace VAutodrive
             {
                 UI.ShowSubtitle("Landed.");
                 Disengage(false);
+            }
+        }
+
+        /// <summary>
+        /// Follows the vehicle nearest to the waypoint; without one nothing starts.
+        /// </summary>
+        private void StartToMovingTarget()
+        {
+            var waypoint = CommonFunctions.GetWaypoint();
+            DrivingData.MovingTarget = waypoint == null
+                ? null
+                : World.GetNearbyVehicles(waypoint.Position, 10f)
+                    .Where(vehicle => vehicle != Game.Player.Character.CurrentVehicle)
+                    .OrderBy(vehicle => vehicle.Position.DistanceTo2D(waypoint.Position))
+                    .FirstOrDefault();
+            if (DrivingData.MovingTarget == null)
+            {
+                UI.ShowSubtitle("~y~Please set a waypoint on the vehicle to follow.~w~");
+                AutodriveRequested = false;
+            }
+            else if (TakeControl())
+            {
+                DrivingData.TargetType = TypeOfTarget.MovingTarget;
+                DrivingData.Message = "Following " + DrivingData.MovingTarget.DisplayName + ".";
+                Engage();
             }
         }
 
