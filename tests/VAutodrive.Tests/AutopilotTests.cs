@@ -143,7 +143,10 @@ namespace VAutodrive.Tests
 
             Assert.Contains("subtitle: Driving style: Normal", ModHost.Run("key Shift+Left"));
             Assert.Contains(CreatedDriverDrives + " at 22.73 style 1074528575", ModHost.Run("key Shift+Right"));
-            Assert.Contains("subtitle: Driving style: Reckless", ModHost.Run("key Shift+Right", "key Shift+Right", "key Shift+Right"));
+            ModHost.Run("key Shift+Right", "key Shift+Right");
+            var pastTheEnd = ModHost.Run("key Shift+Right");
+            Assert.Contains("subtitle: Driving style: Reckless", pastTheEnd);
+            Assert.DoesNotContain("error", pastTheEnd);
         }
 
         [Fact]

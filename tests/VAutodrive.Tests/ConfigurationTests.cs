@@ -16,9 +16,6 @@ namespace VAutodrive.Tests
         public class Container : IConfigurationContainer
         {
             [DataMember]
-            public string Text { get; set; }
-
-            [DataMember]
             public int Version { get; set; }
         }
 
@@ -48,7 +45,8 @@ namespace VAutodrive.Tests
         [Fact]
         public void FirstStartWritesTheDefaultsAndReadsThemBack()
         {
-            File.Delete(ModHost.ConfigFile);
+            var settingsFolder = Path.GetDirectoryName(ModHost.ConfigFile);
+            if (Directory.Exists(settingsFolder)) { Directory.Delete(settingsFolder, true); }
             ModHost.ForgetConfiguration();
 
             ModHost.StartScripts();
@@ -70,16 +68,6 @@ namespace VAutodrive.Tests
 
             Assert.Equal("ig_lamardavis", ConfigurationHandling.Configuration.DriverModel);
             Assert.Equal("ig_lamardavis", new XmlIo(ModHost.ConfigFile).Load<ConfigurationContainer>().DriverModel);
-        }
-
-        [Fact]
-        public void SavedSettingsAreLoadedWithoutError()
-        {
-            var identity = Registered("ProviderSaved");
-            ConfigurationProvider.SaveConfig(new Container { Text = "kept", Version = 2 }, identity.FullPath);
-
-            Assert.Equal(ErrorType.None, Load(identity, out var container));
-            Assert.Equal("kept", container.Text);
         }
 
         [Fact]

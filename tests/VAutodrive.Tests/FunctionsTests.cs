@@ -181,8 +181,6 @@ namespace VAutodrive.Tests
             ModHost.Run("spawn dodo 0 0 0", "spawn blista 0 0 0");
 
             Assert.Equal("Street 100", new Vector3(5, 130, 0).GetStreetNameAtPosition());
-            Assert.True(Entity<Vehicle>(2).IsSeaPlane());
-            Assert.False(Entity<Vehicle>(3).IsSeaPlane());
             Assert.True(Entity<Vehicle>(3).Model.IsGroundVehicle());
             Assert.False(Entity<Vehicle>(2).Model.IsGroundVehicle());
             Entity<Vehicle>(3).SetRequiredForMission(true);

@@ -1,3 +1,4 @@
+using GTA;
 using Xunit;
 
 namespace VAutodrive.Tests
@@ -16,11 +17,16 @@ namespace VAutodrive.Tests
             var start = ModHost.Run("key Ctrl+J");
             var followed = ModHost.Run("move 3 150 0 0", "tick");
             var end = ModHost.Run("key Ctrl+J");
+            ModHost.Run("waypoint 150 0 0", "wait 300", "key Ctrl+J");
+            var gone = ModHost.Capture(() => World.Entities[3].Delete()) + ModHost.Run("tick");
 
             Assert.Contains("task: ped 1 (player_zero) drive vehicle 2 (blista) to (100, 0, 0)", start);
             Assert.Contains("subtitle: Following SHERIFF.", start);
             Assert.Contains("task: ped 1 (player_zero) drive vehicle 2 (blista) to (150, 0, 0)", followed);
             Assert.Contains("task: ped 1 (player_zero) none", end);
+            Assert.Contains("subtitle: ~y~The vehicle to follow is gone.~w~", gone);
+            Assert.Contains("task: ped 1 (player_zero) none", gone);
+            Assert.False(DrivingData.DrivingIsActive);
         }
 
         [Fact]
@@ -42,14 +48,23 @@ namespace VAutodrive.Tests
             ModHost.Run("player 0 0 0", "waypoint 100 0 0");
 
             var walk = ModHost.Run("key J");
+            var slowest = ModHost.Run("key Left");
             var faster = ModHost.Run("key Right");
+            ModHost.Run("key Right");
+            var fastest = ModHost.Run("key Right");
             var arrived = ModHost.Run("move player 100 0 0", "tick");
+            var again = ModHost.Run("wait 300", "key J");
 
             Assert.Contains("task: ped 1 (player_zero) TASK_FOLLOW_NAV_MESH_TO_COORD(100, 0, 0, 1,", walk);
+            Assert.Contains("TASK_FOLLOW_NAV_MESH_TO_COORD(100, 0, 0, 1,", slowest);
+            Assert.Contains("subtitle: Walking to the waypoint.", slowest);
             Assert.Contains("TASK_FOLLOW_NAV_MESH_TO_COORD(100, 0, 0, 2,", faster);
             Assert.Contains("subtitle: Running to the waypoint.", faster);
+            Assert.Contains("subtitle: Sprinting to the waypoint.", fastest);
+            Assert.DoesNotContain("error", slowest + fastest);
             Assert.Contains("task: ped 1 (player_zero) none", arrived);
             Assert.Contains("subtitle: Arrived at the waypoint.", arrived);
+            Assert.Contains("TASK_FOLLOW_NAV_MESH_TO_COORD(100, 0, 0, 3,", again);
         }
 
         [Fact]
