@@ -18,7 +18,8 @@ namespace VAutodrive.Tests
             var followed = ModHost.Run("move 3 150 0 0", "tick");
             var end = ModHost.Run("key Ctrl+J");
             ModHost.Run("waypoint 150 0 0", "wait 300", "key Ctrl+J");
-            var gone = ModHost.Capture(() => World.Entities[3].Delete()) + ModHost.Run("tick");
+            ModHost.Capture(() => World.Entities[3].Delete());
+            var gone = ModHost.Run("tick");
 
             Assert.Contains("task: ped 1 (player_zero) drive vehicle 2 (blista) to (100, 0, 0)", start);
             Assert.Contains("subtitle: Following SHERIFF.", start);
