@@ -283,10 +283,10 @@ namespace Evrilin.GtaV.Common
         {
             lock (SyncLock)
             {
-                // When max is 0 the method returns 0, even if min is not 0.
+                // When max is 0 the range holds min alone.
                 if (max == 0)
                 {
-                    return 0;
+                    return min;
                 }
                 _rnd = new RNGCryptoServiceProvider();
                 var data = new byte[4];
@@ -393,9 +393,9 @@ namespace Evrilin.GtaV.Common
         {
             lock (SyncLock)
             {
-                // In C#, the remainder keeps the sign of number, so negative inputs give a
-                // remainder that is zero or below.
-                var modulo = number%factor;
+                // In C#, the remainder keeps the sign of number, so it is moved into 0..factor-1
+                // to round negative inputs from the multiple below them as well.
+                var modulo = (number%factor + factor)%factor;
                 var rounded = number - modulo;
                 int sup;
                 if (modulo < factor/2)

@@ -54,6 +54,7 @@ namespace Evrilin.GtaV.Common
             }
             Notifier.CallNotificationNow = false;
             Notifier.NotificationHandle = UI.Notify(Notifier.NotificationText, Notifier.Blink);
+            Notifier.FireNotificationDisplayingEvent();
             // Blocks this script for the duration, then hides the notification.
             Wait(Notifier.Duration);
             Notifier.NotificationHandle.Hide();

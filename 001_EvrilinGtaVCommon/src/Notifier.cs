@@ -1,5 +1,4 @@
 using System;
-using System.Threading;
 using GTA;
 
 namespace Evrilin.GtaV.Common
@@ -28,9 +27,9 @@ namespace Evrilin.GtaV.Common
             NotificationText = message;
             Blink = blinking;
             CallNotificationNow = true;
-            // Waits briefly so the tick script may have shown the notification and stored its
-            // handle. The handle can still be stale or null.
-            Thread.Sleep(10);
+            // Yields one frame to the game, in which NotificationTask shows the notification and
+            // stores its handle.
+            Script.Yield();
             return NotificationHandle;
         }
 

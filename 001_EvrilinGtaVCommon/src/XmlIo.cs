@@ -102,10 +102,14 @@ namespace Evrilin.GtaV.Common
                 readerSettings.ValidationEventHandler += XmlValidationEventHandler;
 
                 var xmlReader = XmlReader.Create(_fullFilename, readerSettings);
-
-                while (xmlReader.Read()) ;
-
-                xmlReader.Close();
+                try
+                {
+                    while (xmlReader.Read()) ;
+                }
+                finally
+                {
+                    xmlReader.Close();
+                }
 
                 readerSettings.CloseInput = true;
 
@@ -156,13 +160,6 @@ namespace Evrilin.GtaV.Common
                 var fileWritePerrmission = new FileIOPermission(FileIOPermissionAccess.Write, _fullFilename);
                 fileWritePerrmission.Assert();
 
-                // The old file is deleted before the new one is written; if writing then fails, no
-                // file remains.
-                if (File.Exists(_fullFilename))
-                {
-                    File.Delete(_fullFilename);
-                }
-
                 // Creates the target directory when it is missing, so a save can go to a new
                 // folder.
                 if (!IsValidPath(Path.GetDirectoryName(_fullFilename)))
@@ -170,11 +167,25 @@ namespace Evrilin.GtaV.Common
                     Directory.CreateDirectory(Path.GetDirectoryName(_fullFilename));
                 }
 
-                var xmlWriter = new XmlTextWriter(_fullFilename, Encoding.UTF8) { Formatting = Formatting.Indented };
-                var dataContractSerializer = new DataContractSerializer(businessObject.GetType());
-                dataContractSerializer.WriteObject(xmlWriter, businessObject);
+                // The new file is written beside the old one first, so a failed write leaves the
+                // old file in place.
+                var newFilename = _fullFilename + ".tmp";
+                var xmlWriter = new XmlTextWriter(newFilename, Encoding.UTF8) { Formatting = Formatting.Indented };
+                try
+                {
+                    var dataContractSerializer = new DataContractSerializer(businessObject.GetType());
+                    dataContractSerializer.WriteObject(xmlWriter, businessObject);
+                }
+                finally
+                {
+                    xmlWriter.Close();
+                }
 
-                xmlWriter.Close();
+                if (File.Exists(_fullFilename))
+                {
+                    File.Delete(_fullFilename);
+                }
+                File.Move(newFilename, _fullFilename);
             }
         }
 

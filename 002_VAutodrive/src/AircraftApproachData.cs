@@ -19,7 +19,7 @@ namespace VAutodrive
         /// </summary>
         private readonly string _fullPath;
         /// <summary>
-        /// Null until ReadHelipads first parses the file. Later reads add to this list; they never
+        /// Null until ReadHelipads first parses the file. Later reads refill this list; they never
         /// replace it.
         /// </summary>
         private List<BlipDecorator> _helipads;
@@ -385,7 +385,7 @@ namespace VAutodrive
 
         /// <summary>
         /// Reads the helipad file on every call and returns the cached list. When the read fails, a
-        /// red subtitle shows for 5000 ms and the list is returned as it stands, which is null if
+        /// red subtitle shows for 5000 ms and the list is returned as it stands, which is empty if
         /// no read has ever succeeded.
         /// </summary>
         internal List<BlipDecorator> ProvideHelipads()
@@ -398,7 +398,7 @@ namespace VAutodrive
                 UI.ShowSubtitle("~r~Helipads could not be read. Please read the troubleshooting section in the guide.~w~",
                     5000);
             }
-            return _helipads;
+            return _helipads ?? new List<BlipDecorator>();
         }
 
         /// <summary>
@@ -420,8 +420,8 @@ namespace VAutodrive
 
         /// <summary>
         /// Returns true when the file could not be read and false on success. A missing file is
-        /// handled by writing the defaults and reading again; any other exception counts as
-        /// failure.
+        /// handled by writing the defaults and reading again, and counts as failure when they could
+        /// not be written; any other exception counts as failure.
         /// </summary>
         private bool ReadHelipads()
         {
@@ -434,9 +434,10 @@ namespace VAutodrive
                 {
                     _helipads = new List<BlipDecorator>();
                 }
+                _helipads.Clear();
 
-                // Loaded entries are appended to any existing ones. The vehicle type is not stored
-                // in the file, so every entry is tagged Heli here.
+                // Loaded entries replace any earlier ones. The vehicle type is not stored in the
+                // file, so every entry is tagged Heli here.
                 foreach (var persistableData in loadedData)
                 {
                     _helipads.Add(new BlipDecorator
@@ -449,9 +450,9 @@ namespace VAutodrive
             }
             catch (System.IO.FileNotFoundException)
             {
-                // Writes the default helipads, then reads again.
+                // Writes the default helipads, then reads again when they were written.
                 SaveHelipads();
-                ReadHelipads();
+                return !System.IO.File.Exists(_fullPath) || ReadHelipads();
             }
             catch
             {

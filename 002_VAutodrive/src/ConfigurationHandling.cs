@@ -47,16 +47,18 @@ namespace VAutodrive
         internal static void CreateConfiguration()
         {
             // Guard against endless recursion: ReadConfiguration calls back here on failure, so
-            // once a save has failed this stops the loop.
+            // once a save has failed, or while the defaults just written are read back, this
+            // stops the loop.
             if (_emergencyShutDown) { return; }
             Configuration = DefaultData.DefaultConfiguration;
+            _emergencyShutDown = true;
             ReadConfiguration();
+            _emergencyShutDown = _config?.Keys == null;
         }
 
         /// <summary>
         /// Any exception, reported error or missing key list falls back to writing defaults and
-        /// reading again. This recursion only ends when a read succeeds or the shutdown flag is
-        /// set.
+        /// reading again, once: the shutdown flag is set while the defaults are read back.
         /// </summary>
         private static void ReadConfiguration()
         {

@@ -36,9 +36,12 @@ namespace VAutodrive
             {
                 WorkInProgress = true;
                 UI.ShowSubtitle("Vehicle movers called.", 3000);
+                // Vehicles moved earlier stay tracked until they are released.
+                var vehiclesMovedEarlier = _vehiclesToMove.ToList();
                 _vehiclesToMove.Clear();
                 _vehiclesToMove = GetAbandonedVehiclesAround();
                 GenerateVehicleMovers();
+                _vehiclesToMove.AddRange(vehiclesMovedEarlier);
                 WorkInProgress = false;
             }
         }
@@ -88,8 +91,9 @@ namespace VAutodrive
         }
 
         /// <summary>
-        /// Closes the doors and releases the driver to the game. AlwaysKeepTask keeps the cruise
-        /// order in place.
+        /// Closes the doors and releases the driver to the game. Unless an emergency vehicle's siren
+        /// is on, the driver cruises at the movers' speed. AlwaysKeepTask keeps the cruise order in
+        /// place.
         /// </summary>
         private static void VehicleMoverDrive(ref Ped vehicleMover, Vehicle vehicle)
         {
@@ -100,7 +104,7 @@ namespace VAutodrive
             {
                 OverrideDrivingBehaviorForEmergencyVehicles(ref vehicleMover);
             }
-            else
+            if (!vehicle.SirenActive)
             {
                 vehicleMover.Task.CruiseWithVehicle(vehicle,
                     CommonFunctions.CorrectedSpeed(ConfigurationHandling.Configuration.VehicleMoversSpeed),

@@ -19,6 +19,13 @@ namespace VAutodrive.Tests
             public int Version { get; set; }
         }
 
+        [DataContract]
+        public class Unserializable
+        {
+            [DataMember]
+            public int Version { get => throw new System.InvalidOperationException(); set { } }
+        }
+
         private class Identity : IModIdentity
         {
             public string AssemblyName { get; set; }
@@ -68,6 +75,34 @@ namespace VAutodrive.Tests
 
             Assert.Equal("ig_lamardavis", ConfigurationHandling.Configuration.DriverModel);
             Assert.Equal("ig_lamardavis", new XmlIo(ModHost.ConfigFile).Load<ConfigurationContainer>().DriverModel);
+        }
+
+        [Fact]
+        public void SettingsThatCannotBeReadBackAreReportedWithoutEndlessRetries()
+        {
+            ModHost.Start();
+            ConfigurationProvider.ClearDictionary();
+            ConfigurationProvider.CreateOrGetThisFor(new Identity { AssemblyName = "VAutodrive", FullPath = Path.Combine(Folder, "Unwritten.xml"), Version = 1 });
+            ModHost.ForgetConfiguration();
+            ConfigurationContainer configuration = null;
+
+            var output = ModHost.Capture(() => configuration = ConfigurationHandling.Configuration);
+            ConfigurationProvider.ClearDictionary();
+            ModHost.ForgetConfiguration();
+
+            Assert.Null(configuration);
+            Assert.Equal(ErrorType.FileNotFound, ConfigurationHandling.TypeOfError);
+            Assert.Equal("subtitle: ~r~Configuration could not be read. Please read the troubleshooting section in the guide.~w~" + System.Environment.NewLine, output);
+        }
+
+        [Fact]
+        public void AFailedSaveKeepsTheFileSavedBefore()
+        {
+            var io = new XmlIo(Registered("ProviderKept").FullPath);
+            io.Save(new Container { Version = 2 });
+
+            Assert.ThrowsAny<System.Exception>(() => io.Save(new Unserializable()));
+            Assert.Equal(2, io.Load<Container>().Version);
         }
 
         [Fact]

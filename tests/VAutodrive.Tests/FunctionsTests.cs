@@ -114,7 +114,7 @@ namespace VAutodrive.Tests
             Assert.Equal(20, CommonFunctions.RoundToFactor(17, 10));
             Assert.Equal(10, CommonFunctions.RoundToFactor(13, 10));
             Assert.Equal(20, CommonFunctions.RoundToFactor(15, 10));
-            Assert.Equal(0, CommonFunctions.GetRandomIntegerNumber(5, 0));
+            Assert.Equal(5, CommonFunctions.GetRandomIntegerNumber(5, 0));
             var drawn = Enumerable.Range(0, 200).Select(i => CommonFunctions.GetRandomIntegerNumber(5, 10)).ToList();
             Assert.All(drawn, number => Assert.InRange(number, 5, 15));
             Assert.Equal(10f, CommonFunctions.CorrectedSpeed(22f), 3);

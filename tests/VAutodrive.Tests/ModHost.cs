@@ -26,6 +26,7 @@ namespace VAutodrive.Tests
         internal static void ForgetConfiguration()
         {
             typeof(ConfigurationHandling).GetField("_config", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            typeof(ConfigurationHandling).GetField("_emergencyShutDown", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
         }
 
         /// <summary>

@@ -14,16 +14,21 @@ namespace VAutodrive.Tests
     public class ScriptsTests
     {
         [Fact]
-        public void NotificationIsShownOnTheNextTickAndHiddenAfterItsDuration()
+        public void NotificationIsShownAndAnnouncedOnTheNextTickAndHiddenAfterItsDuration()
         {
             ModHost.Start();
+            var announced = 0;
+            Action<Notification> listener = notification => announced++;
+            Notifier.NotificationDisplaying += listener;
 
             var beforeTick = ModHost.Capture(() => Notifier.Notify("Hello", 20));
             var output = ModHost.Run("tick");
+            Notifier.NotificationDisplaying -= listener;
 
             Assert.Empty(beforeTick);
             Assert.Contains("notification: Hello" + Environment.NewLine + "notification hidden: Hello", output);
             Assert.Empty(ModHost.Run("tick"));
+            Assert.Equal(1, announced);
         }
 
         [Fact]

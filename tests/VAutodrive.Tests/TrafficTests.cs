@@ -42,7 +42,8 @@ namespace VAutodrive.Tests
         public void ShiftMSendsDriverlessVehiclesOffAndDeletesThemOutOfView()
         {
             ModHost.Start();
-            ModHost.Run("spawn blista 10 0 0", "spawn blista 20 0 0", "spawn blista 30 0 0", "seat player 4 -1", "player 0 0 0", "spawn blista 40 0 0");
+            ModHost.Run("spawn blista 10 0 0", "spawn blista 20 0 0", "spawn blista 30 0 0", "seat player 4 -1", "player 0 0 0", "spawn blista 40 0 0",
+                "spawn police 50 0 0");
             ((Vehicle)World.Entities[5]).IsOnFire = true;
 
             var called = ModHost.Run("key Shift+M");
@@ -52,6 +53,7 @@ namespace VAutodrive.Tests
             Assert.Contains("subtitle: Vehicle movers called.", called);
             Assert.Contains("cruise with vehicle 2 (blista) at 15.91 style 786603", called);
             Assert.Contains("cruise with vehicle 3 (blista)", called);
+            Assert.Contains("cruise with vehicle 6 (police) at 15.91 style 786603", called);
             Assert.DoesNotContain("vehicle 4 (blista) seat -1", called);
             Assert.DoesNotContain("vehicle 5", called);
             Assert.DoesNotContain("deleted:", nearby);
@@ -74,6 +76,25 @@ namespace VAutodrive.Tests
             Assert.Contains("'Helipad Michael's Tennis court'", shown);
             Assert.Contains("blip removed: blip 1", removed);
             Assert.Empty(World.Blips);
+            var helipads = new AircraftApproachData();
+            helipads.ProvideHelipads();
+            Assert.Equal(DefaultData.DefaultHelipads.Count, helipads.ProvideHelipads().Count);
+        }
+
+        [Fact]
+        public void BlipMapWithAHelipadFileThatCannotBeWrittenSaysSo()
+        {
+            ModHost.Start();
+            File.Delete(ModHost.HelipadFile);
+            Directory.CreateDirectory(ModHost.HelipadFile + ".tmp");
+            ModHost.Run("spawn maverick 0 0 100", "seat player 2 -1");
+
+            var output = ModHost.Run("key Ctrl+Shift+A");
+            Directory.Delete(ModHost.HelipadFile + ".tmp");
+
+            Assert.Contains("subtitle: ~r~Helipads could not be saved. Please read the troubleshooting section in the guide.~w~", output);
+            Assert.Contains("subtitle: ~r~Helipads could not be read. Please read the troubleshooting section in the guide.~w~", output);
+            Assert.DoesNotContain("error", output);
         }
 
         [Fact]
