@@ -67,8 +67,7 @@ namespace Evrilin.GtaV.Common
             {
                 return null;
             }
-            var character = Function.Call<Ped>(Hash.CREATE_PED_INSIDE_VEHICLE, vehicle.Handle, 26, pedModel.Hash, seat, true, true);
-            return character;
+            return Function.Call<Ped>(Hash.CREATE_PED_INSIDE_VEHICLE, vehicle.Handle, 26, pedModel.Hash, seat, true, true);
         }
 
         /// <summary>
@@ -167,19 +166,15 @@ namespace Evrilin.GtaV.Common
         /// <returns>The full name of the given character.</returns>
         public static string GetCharacterNameFromHash(int hash)
         {
-            const int FRANKLIN = -1692214353;
-            const int MICHAEL = 225514697;
-            const int TREVOR = -1686040670;
-
             switch (hash)
             {
-                case FRANKLIN:
+                case (int)Characters.Franklin:
                     return "Franklin Clinton";
 
-                case MICHAEL:
+                case (int)Characters.Michael:
                     return "Michael DeSanta";
 
-                case TREVOR:
+                case (int)Characters.Trevor:
                     return "Trevor Phillips";
 
                 default:
@@ -227,8 +222,7 @@ namespace Evrilin.GtaV.Common
         /// <returns>The pedestrian occupying the seat or null if the character was not found.</returns>
         public static Ped GetPedOnSeat(Vehicle vehicle, int seat)
         {
-            var pedOnDriverSeat = Function.Call<Ped>(Hash.GET_PED_IN_VEHICLE_SEAT, vehicle.Handle, seat);
-            return pedOnDriverSeat;
+            return Function.Call<Ped>(Hash.GET_PED_IN_VEHICLE_SEAT, vehicle.Handle, seat);
         }
 
         /// <summary>
@@ -397,19 +391,19 @@ namespace Evrilin.GtaV.Common
                 // to round negative inputs from the multiple below them as well.
                 var modulo = (number%factor + factor)%factor;
                 var rounded = number - modulo;
-                int sup;
+                int increment;
                 if (modulo < factor/2)
                 {
-                    sup = 0;
+                    increment = 0;
                 }
                 else
                 {
                     // At or above half of the factor, the method rounds up only when the upper
                     // multiple is strictly closer than the lower one. Example: 17 with factor 10
                     // becomes 20, and 13 becomes 10.
-                    sup = number - (rounded - factor) > rounded + factor - number ? factor : 0;
+                    increment = number - (rounded - factor) > rounded + factor - number ? factor : 0;
                 }
-                return (short) (rounded + sup);
+                return (short) (rounded + increment);
             }
         }
 

@@ -17,15 +17,15 @@ namespace Evrilin.GtaV.Common
         /// </summary>
         public static Vector3 GetNextPositionOnStreet(Vector3 position)
         {
-            OutputArgument argument = new OutputArgument();
+            OutputArgument positionOut = new OutputArgument();
             OutputArgument headingOut = new OutputArgument();
 
             for (int nodeCounter = 1; nodeCounter < 40; nodeCounter++)
             {
                 Function.Call(Hash.GET_NTH_CLOSEST_VEHICLE_NODE_WITH_HEADING, position.X, position.Y, position.Z,
-                    nodeCounter, argument, headingOut, 1, 3.0f, 0);
+                    nodeCounter, positionOut, headingOut, 1, 3.0f, 0);
 
-                var nextPosition = argument.GetResult<Vector3>();
+                var nextPosition = positionOut.GetResult<Vector3>();
 
                 bool isPointOccupied = Function.Call<bool>(Hash.IS_POINT_OCCUPIED, nextPosition.X, nextPosition.Y,
                     nextPosition.Z, 5f, 5f, 5f, 0);
@@ -64,18 +64,18 @@ namespace Evrilin.GtaV.Common
             lock (SyncLock)
             {
                 // Angle of the line in degrees from the +X axis, in the range -180 to 180.
-                var dy = (float)(Math.Atan2(position2.Y - position1.Y, position2.X - position1.X) * 180 / Math.PI);
+                var heading = (float)(Math.Atan2(position2.Y - position1.Y, position2.X - position1.X) * 180 / Math.PI);
 
                 // Shifts the zero point from +X to +Y and brings the result into 0-360. Example: a
                 // line pointing along +X gives 0 - 90 = -90, which becomes 270.
-                dy -= 90;
+                heading -= 90;
 
-                if (dy < 0)
+                if (heading < 0)
                 {
-                    dy += 360;
+                    heading += 360;
                 }
 
-                return dy;
+                return heading;
             }
         }
 
@@ -88,14 +88,12 @@ namespace Evrilin.GtaV.Common
         {
             float z = DegreeToRadian(rotation.Z);
             float x = DegreeToRadian(rotation.X);
-            float num = Math.Abs((float)Math.Cos(x));
+            float horizontalLength = Math.Abs((float)Math.Cos(x));
 
-            var direction = new Vector3(
-                (float)(-Math.Sin(z) * num),
-                (float)(Math.Cos(z) * num),
+            return new Vector3(
+                (float)(-Math.Sin(z) * horizontalLength),
+                (float)(Math.Cos(z) * horizontalLength),
                 (float)Math.Sin(x));
-
-            return direction;
         }
 
         /// <summary>
@@ -132,7 +130,7 @@ namespace Evrilin.GtaV.Common
 
             if ((actualHeading < 0) || (actualHeading > 360))
             {
-                throw new ArgumentOutOfRangeException("desiredHeading");
+                throw new ArgumentOutOfRangeException("actualHeading");
             }
 
             if ((toleranceDegrees < 0) || (toleranceDegrees > 180))

@@ -38,8 +38,7 @@ namespace Evrilin.GtaV.Common
             {
                 // The struct holds no state, so an empty instance is enough and its properties
                 // read the live clock.
-                var dt = new DateTime();
-                return dt;
+                return new DateTime();
             }
         }
 

@@ -103,7 +103,7 @@ namespace Evrilin.GtaV.Common
         {
             // -500 is the "no water found" sentinel and is also the bottom of the probe ray, so it
             // is returned when no water is hit.
-            float groundZ = -500.0f;
+            float waterZ = -500.0f;
             var arg = new OutputArgument();
             float[] checkHeights = { 000f, 100f, 200f, 300f, 400f, 500f, 600f, 700f, 800f, 900f, 1000f };
             float[] checkHeightsDesc = { 1000f, 900f, 800f, 700f, 600f, 500f, 400f, 300f, 200f, 100f, 0f, -100f, -200f, -300f, -400f, -500f };
@@ -112,10 +112,10 @@ namespace Evrilin.GtaV.Common
             // Casts a ray straight down from 1000 to -500 and takes the Z of the water hit.
             if (Function.Call<bool>(Hash.TEST_PROBE_AGAINST_WATER, v.X, v.Y, 1000.0f, v.X, v.Y, -500.0f, 1, arg))
             {
-                groundZ = arg.GetResult<Vector3>().Z;
+                waterZ = arg.GetResult<Vector3>().Z;
 
             }
-            if (groundZ == -500.0f)
+            if (waterZ == -500.0f)
             {
                 foreach (float i in checkHeights)
                 {
@@ -124,10 +124,10 @@ namespace Evrilin.GtaV.Common
                 }
                 if (Function.Call<bool>(Hash.TEST_PROBE_AGAINST_WATER, v.X, v.Y, 1000.0f, v.X, v.Y, -500.0f, 1, arg))
                 {
-                    groundZ = arg.GetResult<Vector3>().Z;
+                    waterZ = arg.GetResult<Vector3>().Z;
                 }
             }
-            if (groundZ == -500.0f)
+            if (waterZ == -500.0f)
             {
                 foreach (float i in checkHeightsDesc)
                 {
@@ -136,10 +136,10 @@ namespace Evrilin.GtaV.Common
                 }
                 if (Function.Call<bool>(Hash.TEST_PROBE_AGAINST_WATER, v.X, v.Y, 1000.0f, v.X, v.Y, -500.0f, 1, arg))
                 {
-                    groundZ = arg.GetResult<Vector3>().Z;
+                    waterZ = arg.GetResult<Vector3>().Z;
                 }
             }
-            if (groundZ == -500.0f)
+            if (waterZ == -500.0f)
             {
                 for (int i = 0; i < checkHeightsAsc.Length; i++)
                 {
@@ -148,12 +148,12 @@ namespace Evrilin.GtaV.Common
                 }
                 if (Function.Call<bool>(Hash.TEST_PROBE_AGAINST_WATER, v.X, v.Y, 1000.0f, v.X, v.Y, -500.0f, 1, arg))
                 {
-                    groundZ = arg.GetResult<Vector3>().Z;
+                    waterZ = arg.GetResult<Vector3>().Z;
                 }
             }
 
 
-            return new Vector3(v.X, v.Y, groundZ);
+            return new Vector3(v.X, v.Y, waterZ);
         }
 
         /// <summary>
@@ -163,7 +163,7 @@ namespace Evrilin.GtaV.Common
         /// </summary>
         public static float ForceWaterDepth(this Vector3 v)
         {
-            float waterZ = 0f;
+            float waterDepth = 0f;
 
             // Each call may block for several frames while collision loads.
             float groundZ = v.ForceGroundZ().Z;
@@ -172,16 +172,14 @@ namespace Evrilin.GtaV.Common
             //Waterdepth = watermark - groundagl
             if (sealevel > groundZ)
             {
-                waterZ = sealevel - groundZ;
+                waterDepth = sealevel - groundZ;
             }
             else if (groundZ == 0)
             {
                 //No water
-                waterZ = -500f;
+                waterDepth = -500f;
             }
-            waterZ = 0.0f - waterZ;
-
-            return waterZ;
+            return -waterDepth;
         }
 
         /// <summary>

@@ -45,7 +45,7 @@ namespace Evrilin.GtaV.Common
 
         public void FilterKeyEvent(object sender, KeyEventArgs e)
         {
-            bool isKeyValidFound = false;
+            bool isIncludedKey = false;
 
             // Without a subscriber the event is dropped, and the blocking window does not start.
             if (FilteredKeyEvent == null) return;
@@ -63,12 +63,12 @@ namespace Evrilin.GtaV.Common
                 // is ignored.
                 if (EqualsKeyContainerWithoutName(keyContainer, e))
                 {
-                    isKeyValidFound = true;
+                    isIncludedKey = true;
                 }
             }
 
             //For better code readability we invert the boolean here. 
-            if (!isKeyValidFound)
+            if (!isIncludedKey)
             {
                 FilteredKeyEvent(sender, e);
                 return;

@@ -61,9 +61,6 @@ namespace Evrilin.GtaV.Common
             if (keyContainers.Count > 0)
             {
                 sameKeysFound = true;
-            }
-            if (keyContainers.Count > 0)
-            {
                 listOfSameKeyNames.AddRange(keyContainers.Select(keyContainer => keyContainer.Name));
             }
             return sameKeysFound;
@@ -82,7 +79,7 @@ namespace Evrilin.GtaV.Common
                 KeyContainer keyContainer;
                 try
                 {
-                    keyContainer = keys.Find(keyContainer1 => keyContainer1.Name == keyName);
+                    keyContainer = keys.Find(container => container.Name == keyName);
                 }
                 catch (System.ArgumentNullException)
                 {

@@ -102,14 +102,12 @@ namespace Evrilin.GtaV.Common
             }
             var desiredItems = new List<UIMenuItem>();
 
-            foreach (var menuItem in keyContainers)
+            foreach (var keyContainer in keyContainers)
             {
-                var uiMenuItem = new UIMenuItem(menuItem.Name);
-                // Local copy so that each handler passes its own key name.
-                var container = menuItem;
+                var uiMenuItem = new UIMenuItem(keyContainer.Name);
                 uiMenuItem.Activated += (sender, args) =>
                                         {
-                                            changeKeyHandler(container.Name);
+                                            changeKeyHandler(keyContainer.Name);
                                         };
                 desiredItems.Add(uiMenuItem);
             }

@@ -157,8 +157,8 @@ namespace Evrilin.GtaV.Common
         {
             lock (SyncLock)
             {
-                var fileWritePerrmission = new FileIOPermission(FileIOPermissionAccess.Write, _fullFilename);
-                fileWritePerrmission.Assert();
+                var fileWritePermission = new FileIOPermission(FileIOPermissionAccess.Write, _fullFilename);
+                fileWritePermission.Assert();
 
                 // Creates the target directory when it is missing, so a save can go to a new
                 // folder.
