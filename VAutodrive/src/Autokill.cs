@@ -1,4 +1,5 @@
 using System.Linq;
+using Evrilin.GtaV.Common;
 using GTA;
 
 namespace VAutodrive
@@ -13,8 +14,8 @@ namespace VAutodrive
                 // of the three player character models are spared.
                 if ((npc.GetRelationshipWithPed(Game.Player.Character) == Relationship.Hate && npc.IsHuman) ||
                     (npc.IsInCombat || npc.IsInMeleeCombat ||
-                     (npc.IsShooting && (npc.Model.Hash != -1692214353) && (npc.Model.Hash != 225514697) &&
-                      (npc.Model.Hash != -1686040670))))
+                     (npc.IsShooting && (npc.Model.Hash != (int)Characters.Franklin) && (npc.Model.Hash != (int)Characters.Michael) &&
+                      (npc.Model.Hash != (int)Characters.Trevor))))
                 {
                     npc.MarkAsNoLongerNeeded();
                     npc.Kill();

@@ -80,7 +80,7 @@ namespace VAutodrive
                 Keys.Q,
                 Keys.Space
             };
-            var autoAutopilotDesengagingCommands = new[]
+            var autopilotDisengagingCommands = new[]
             {
                 Keys.W,
                 Keys.S,
@@ -95,7 +95,7 @@ namespace VAutodrive
                 if (DrivingData.Vehicle.Model.IsHelicopter)
                 {
                     if (_driverHandling.AutodriveRequested &&
-                        autoAutopilotDesengagingCommands.Any(key => e.KeyCode == key))
+                        autopilotDisengagingCommands.Any(key => e.KeyCode == key))
                     {
                         UI.ShowSubtitle("~y~Helicopter is still on autopilot.~w~", 3000);
                     }

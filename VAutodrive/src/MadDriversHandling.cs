@@ -36,7 +36,7 @@ namespace VAutodrive
             if (!CommonFunctions.PedExists(ped) || !CommonFunctions.VehicleExists(ped.CurrentVehicle)) return;
             if (CommonObjects.EmergencyVehicles.Any(model => ped.CurrentVehicle.Model == model) && ped.CurrentVehicle.SirenActive)
             {
-                OverrideDrivingBehaviorForEmergencyVehicles(ref ped);
+                OverrideDrivingBehaviorForEmergencyVehicles(ped);
                 return;
             }
 
@@ -50,7 +50,7 @@ namespace VAutodrive
             ped.AlwaysKeepTask = true;
         }
 
-        private static void OverrideDrivingBehaviorForEmergencyVehicles(ref Ped ped)
+        private static void OverrideDrivingBehaviorForEmergencyVehicles(Ped ped)
         {
             ped.Task.CruiseWithVehicle(ped.CurrentVehicle, CommonFunctions.CorrectedSpeed(65),  6);
             ped.CurrentVehicle.SirenActive = true;

@@ -131,13 +131,13 @@ namespace VAutodrive
         private void ChangeDriverVisibility()
         {
             _currentConfig.InvisibleDriver = !_currentConfig.InvisibleDriver;
-            DisplayAndSafeNewSettingOf(nameof(ConfigurationContainer.InvisibleDriver), _currentConfig.InvisibleDriver);
+            DisplayAndSaveNewSettingOf(nameof(ConfigurationContainer.InvisibleDriver), _currentConfig.InvisibleDriver);
         }
 
         /// <summary>
         /// Shows the new value and saves the whole configuration through the Configuration setter.
         /// </summary>
-        private void DisplayAndSafeNewSettingOf<T>(string propertyName, T setting)
+        private void DisplayAndSaveNewSettingOf<T>(string propertyName, T setting)
         {
             UI.ShowSubtitle(propertyName + " is " + setting + " now.");
             ConfigurationHandling.Configuration = _currentConfig;
@@ -146,13 +146,13 @@ namespace VAutodrive
         private void ChangeAllowRandomDriverModel()
         {
             _currentConfig.AllowRandomDriverModel = !_currentConfig.AllowRandomDriverModel;
-            DisplayAndSafeNewSettingOf(nameof(ConfigurationContainer.AllowRandomDriverModel), _currentConfig.AllowRandomDriverModel);
+            DisplayAndSaveNewSettingOf(nameof(ConfigurationContainer.AllowRandomDriverModel), _currentConfig.AllowRandomDriverModel);
         }
 
         private void ChangeAlwaysDriveYourself()
         {
             _currentConfig.AlwaysDriveYourself = !_currentConfig.AlwaysDriveYourself;
-            DisplayAndSafeNewSettingOf(nameof(ConfigurationContainer.AlwaysDriveYourself), _currentConfig.AlwaysDriveYourself);
+            DisplayAndSaveNewSettingOf(nameof(ConfigurationContainer.AlwaysDriveYourself), _currentConfig.AlwaysDriveYourself);
         }
 
         private void ChangeDriverModel()
@@ -170,7 +170,7 @@ namespace VAutodrive
             _currentConfig.DriverModel = Game.GetUserInput(_currentConfig.DriverModel, 30);
             CloseMenu();
             if (string.IsNullOrWhiteSpace(_currentConfig.DriverModel)) { _currentConfig.DriverModel  = previousDriverModel; }
-            else { DisplayAndSafeNewSettingOf(nameof(ConfigurationContainer.DriverModel), _currentConfig.DriverModel); }
+            else { DisplayAndSaveNewSettingOf(nameof(ConfigurationContainer.DriverModel), _currentConfig.DriverModel); }
         }
 
         /// <summary>
@@ -182,7 +182,7 @@ namespace VAutodrive
         private void ChangeKeyButtonHandler(string keyName)
         {
             var firstKeyRejected = false;
-            var forbiddenKeys    = new List<Keys> { Keys.Escape, Keys.Insert, Keys.Return, Keys.Return, Keys.Back, Keys.Up, Keys.Down };
+            var forbiddenKeys    = new List<Keys> { Keys.Escape, Keys.Insert, Keys.Return, Keys.Back, Keys.Up, Keys.Down };
 
             UI.ShowSubtitle($"Press the new key combination for {keyName} now.");
 
@@ -229,25 +229,25 @@ namespace VAutodrive
         private void ChangeKillEnemies()
         {
             _currentConfig.KillEnemies = !_currentConfig.KillEnemies;
-            DisplayAndSafeNewSettingOf(nameof(ConfigurationContainer.KillEnemies), _currentConfig.KillEnemies);
+            DisplayAndSaveNewSettingOf(nameof(ConfigurationContainer.KillEnemies), _currentConfig.KillEnemies);
         }
 
         private void ChangeQuickRelease()
         {
             _currentConfig.QuickRelease = !_currentConfig.QuickRelease;
-            DisplayAndSafeNewSettingOf(nameof(ConfigurationContainer.QuickRelease), _currentConfig.QuickRelease);
+            DisplayAndSaveNewSettingOf(nameof(ConfigurationContainer.QuickRelease), _currentConfig.QuickRelease);
         }
 
         private void ChangeStopOnStreet()
         {
             _currentConfig.StopOnStreet = !_currentConfig.StopOnStreet;
-            DisplayAndSafeNewSettingOf(nameof(ConfigurationContainer.StopOnStreet), _currentConfig.StopOnStreet);
+            DisplayAndSaveNewSettingOf(nameof(ConfigurationContainer.StopOnStreet), _currentConfig.StopOnStreet);
         }
 
         private void ChangeVehicleMoversObeyTrafficLaws()
         {
             _currentConfig.VehicleMoversObeyTrafficLaws = !_currentConfig.VehicleMoversObeyTrafficLaws;
-            DisplayAndSafeNewSettingOf(nameof(ConfigurationContainer.VehicleMoversObeyTrafficLaws), _currentConfig.VehicleMoversObeyTrafficLaws);
+            DisplayAndSaveNewSettingOf(nameof(ConfigurationContainer.VehicleMoversObeyTrafficLaws), _currentConfig.VehicleMoversObeyTrafficLaws);
         }
 
         private void ChangeVehicleMoversPerimeter()
@@ -257,7 +257,7 @@ namespace VAutodrive
             if (int.TryParse(Game.GetUserInput(_currentConfig.VehicleMoversPerimeter.ToString(CultureInfo.InvariantCulture), 30), out var inputPerimeter)) { _currentConfig.VehicleMoversPerimeter = inputPerimeter; }
             else { UI.ShowSubtitle("That's not a valid number!"); }
             CloseMenu();
-            DisplayAndSafeNewSettingOf(nameof(ConfigurationContainer.VehicleMoversPerimeter), _currentConfig.VehicleMoversPerimeter);
+            DisplayAndSaveNewSettingOf(nameof(ConfigurationContainer.VehicleMoversPerimeter), _currentConfig.VehicleMoversPerimeter);
         }
 
         private void ChangeVehicleMoversSpeed()
@@ -267,13 +267,13 @@ namespace VAutodrive
             if (int.TryParse(Game.GetUserInput(_currentConfig.VehicleMoversSpeed.ToString(CultureInfo.InvariantCulture), 3), out var inputSpeed)) { _currentConfig.VehicleMoversSpeed = inputSpeed; }
             else { UI.ShowSubtitle("That's not a valid number!"); }
             CloseMenu();
-            DisplayAndSafeNewSettingOf(nameof(ConfigurationContainer.VehicleMoversSpeed), _currentConfig.VehicleMoversSpeed);
+            DisplayAndSaveNewSettingOf(nameof(ConfigurationContainer.VehicleMoversSpeed), _currentConfig.VehicleMoversSpeed);
         }
 
         private void ChangeWarpPlayerBack()
         {
             _currentConfig.WarpPlayerBack = !_currentConfig.WarpPlayerBack;
-            DisplayAndSafeNewSettingOf(nameof(ConfigurationContainer.WarpPlayerBack), _currentConfig.WarpPlayerBack);
+            DisplayAndSaveNewSettingOf(nameof(ConfigurationContainer.WarpPlayerBack), _currentConfig.WarpPlayerBack);
         }
 
         /// <summary>

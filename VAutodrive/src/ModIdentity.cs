@@ -21,13 +21,12 @@ namespace VAutodrive
         {
             get
             {
-                var result = new ModIdentity
-                             {
-                                 AssemblyName = Assembly.GetExecutingAssembly().GetName().Name!,
-                                 FullPath     = Evrilin.GtaV.Common.CommonFunctions.FileRepositoryPath + Assembly.GetExecutingAssembly().GetName().Name + "Config.xml",
-                                 Version      = Assembly.GetExecutingAssembly().GetName().Version!.Major
-                             };
-                return result;
+                return new ModIdentity
+                       {
+                           AssemblyName = Assembly.GetExecutingAssembly().GetName().Name!,
+                           FullPath     = Evrilin.GtaV.Common.CommonFunctions.FileRepositoryPath + Assembly.GetExecutingAssembly().GetName().Name + "Config.xml",
+                           Version      = Assembly.GetExecutingAssembly().GetName().Version!.Major
+                       };
             }
         }
     }

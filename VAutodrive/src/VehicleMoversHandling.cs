@@ -24,7 +24,7 @@ namespace VAutodrive
         {
             _vehicleMovers = new List<Ped>();
             // Tick interval in milliseconds.
-            Interval = 250;
+            Interval = CommonFunctions.SHORT_INTERVAL;
             _vehiclesToMove = new List<Vehicle>();
         }
 
@@ -79,7 +79,7 @@ namespace VAutodrive
         /// The 500 ms wait comes before the siren state is read. With the siren on, the driver
         /// cruises at 65 and ignores traffic laws.
         /// </summary>
-        private static void OverrideDrivingBehaviorForEmergencyVehicles(ref Ped ped)
+        private static void OverrideDrivingBehaviorForEmergencyVehicles(Ped ped)
         {
             Script.Wait(500);
             if (ped.CurrentVehicle.SirenActive)
@@ -95,14 +95,14 @@ namespace VAutodrive
         /// is on, the driver cruises at the movers' speed. AlwaysKeepTask keeps the cruise order in
         /// place.
         /// </summary>
-        private static void VehicleMoverDrive(ref Ped vehicleMover, Vehicle vehicle)
+        private static void VehicleMoverDrive(Ped vehicleMover, Vehicle vehicle)
         {
             vehicle.CloseAllDoors(false);
             vehicleMover.MarkAsNoLongerNeeded();
 
             if (CommonObjects.EmergencyVehicles.Any(model => vehicle.Model == model))
             {
-                OverrideDrivingBehaviorForEmergencyVehicles(ref vehicleMover);
+                OverrideDrivingBehaviorForEmergencyVehicles(vehicleMover);
             }
             if (!vehicle.SirenActive)
             {
@@ -127,7 +127,7 @@ namespace VAutodrive
 
                 // Yields to the game before the new driver is given a task.
                 Script.Yield();
-                VehicleMoverDrive(ref ped, vehicle);
+                VehicleMoverDrive(ped, vehicle);
             }
 
             if (_vehiclesToMove.Count > 0)
